@@ -220,7 +220,7 @@ namespace DevConsole2._0
                     // is passed as its single argument.
                     Process SSPServicesCommandHost = new Process();
                     SSPServicesCommandHost.StartInfo.FileName = OBVIREXSysDirectory + "\\STAS32\\SSPHost.exe";
-                    SSPServicesCommandHost.StartInfo.WorkingDirectory = OBVIREXSysDirectory + "\\STAS32\\";
+                    SSPServicesCommandHost.StartInfo.WorkingDirectory = OBVIREXSysDirectory + "\\STAS32";
                     Console.Write($"> ");
                     string SPSResult = Console.ReadLine();
                     if (SPSResult == "1")
@@ -434,7 +434,7 @@ namespace DevConsole2._0
                         Process SSR = new Process();
                         SSR.StartInfo.Arguments = "/acd";
                         SSR.StartInfo.FileName = OBVIREXSysDirectory + "\\STAS32\\LANLETIXSerialPortHost.exe";
-                        SSR.StartInfo.WorkingDirectory = OBVIREXSysDirectory + "\\STAS32\\";
+                        SSR.StartInfo.WorkingDirectory = OBVIREXSysDirectory + "\\STAS32";
                         SSR.Start();
                     }
                     else if (Registry.CurrentUser.OpenSubKey("OBVIREX_SYSTEM_DATA\\OBVIREX_Dyn_Data\\SPS_Data").GetValue("Reloading mode").ToString() == "None")
