@@ -421,7 +421,6 @@ namespace DevConsole2._0
                         Console.WriteLine("FAIL!\n");
                         Console.WriteLine($"Cannot open file {path2} for redacting!");
                         Console.WriteLine($"{e.Message}");
-                        Main();
                     }
                     break;
                 #endregion
@@ -542,7 +541,6 @@ namespace DevConsole2._0
                 Console.WriteLine("FAIL!\n");
                 Console.WriteLine($"Cannot open file {path} for writing!");
                 Console.WriteLine($"{e.Message}");
-                Main();
             }
         }
 
@@ -586,7 +584,6 @@ namespace DevConsole2._0
                         Console.WriteLine("Done...\n");
                         Console.ForegroundColor = ConsoleColor.White;
                         Console.WriteLine($"Приветствуем занаво, {userName}!");
-                        Main();
                     }
                 }
             }

@@ -98,6 +98,7 @@ public class ConsoleTests : IDisposable
         Assert.Contains("Done...", output);
         Assert.Contains("FAIL!", output);
         Assert.Contains("Файл по указанному пути не найден!", output);
+        Assert.Equal(1, Count(output, "SPS.exe -dbm"));
     }
 
     [Fact]
@@ -135,6 +136,7 @@ public class ConsoleTests : IDisposable
         Assert.Equal(2, Count(output, "Введите свой новый userName"));
         Assert.Contains("Ivan#OBVIREX@: ", output.Split("Приветствуем занаво, Ivan!")[1]);
         Assert.Equal("Ivan", Registry("OBVIREX_SYSTEM_DATA/OBVIREX_DevConsole_Data", "MainUserName"));
+        Assert.Equal(1, Count(output, "SPS.exe -dbm"));
     }
 
     [Fact]
@@ -192,6 +194,7 @@ public class ConsoleTests : IDisposable
         Assert.Contains("notepad.exe " + file, output);
         Assert.Contains("FAIL!", output);
         Assert.Contains($"Cannot open file {file}.missing for redacting!", output);
+        Assert.Equal(1, Count(output, "SPS.exe -dbm"));
     }
 
     [Fact]
