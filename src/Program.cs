@@ -15,7 +15,7 @@ namespace DevConsole2._0
         static bool IsShutdownSystem = false;
         static bool IsSTASBootOptions = false;
         static int IARSTModePassRetry = 0;
-        static int ISSIC = 0;
+        static int sysInfoCallCount = 0;
         static string userName = "LANLETIX";
         static string lastUsername = "";
         static string LANLETIXModePass = "<LANLETIX_MODE_PASSWORD>";
@@ -94,12 +94,12 @@ namespace DevConsole2._0
                 Console.Write($"{userName}#OBVIREX@: ");
             }
 
-            string SDC_result = Console.ReadLine();
-            switch(SDC_result)
+            string command = Console.ReadLine();
+            switch(command)
             {
                 #region "helpBlock"
                 case "help":
-                    ISSIC = 0;
+                    sysInfoCallCount = 0;
                     WindowSettings(false);
                     Console.WriteLine(" ");
                     Console.WriteLine("Comands:");
@@ -113,7 +113,7 @@ namespace DevConsole2._0
                 // Entering this command while superuser mode is on turns it off without asking for
                 // the password.
                 case "LANLETIXMode":
-                    ISSIC = 0;
+                    sysInfoCallCount = 0;
                     // The counter goes up once per wrong password and is reset only by a correct
                     // one. With MaxRetry 2, wrong tries at counts 0, 1 and 2 leave it at 3, after
                     // which every later attempt is refused until the program restarts.
@@ -166,7 +166,7 @@ namespace DevConsole2._0
                 #endregion
                 #region "clearBlock"
                 case "clear":
-                    ISSIC = 0;
+                    sysInfoCallCount = 0;
                     Console.Clear();
                     Console.ForegroundColor = ConsoleColor.White;
                     Console.WriteLine("Вывод очищен...");
@@ -174,7 +174,7 @@ namespace DevConsole2._0
                 #endregion
                 #region "exitBlock"
                 case "exit":
-                    ISSIC = 0;
+                    sysInfoCallCount = 0;
                     Console.Clear();
                     Console.ForegroundColor = ConsoleColor.White;
                     Console.WriteLine($"Выполняется выход...");
@@ -184,7 +184,7 @@ namespace DevConsole2._0
                 #endregion
                 #region "openFileBlock"
                 case "openFile":
-                    ISSIC = 0;
+                    sysInfoCallCount = 0;
                     Console.WriteLine(" ");
                     Console.ForegroundColor = ConsoleColor.White;
                     Console.Write("Введите путь к файлу, содержимое которого нужно вывести в терминал: ");
@@ -194,7 +194,7 @@ namespace DevConsole2._0
                 #endregion
                 #region "sysSPStartBlock"
                 case "sysSPStart":
-                    ISSIC = 0;
+                    sysInfoCallCount = 0;
                     Console.WriteLine(" ");
                     Console.ForegroundColor = ConsoleColor.White;
                     Console.WriteLine("Выберите нужный вариант отключения системы из предложенных: ");
@@ -297,10 +297,10 @@ namespace DevConsole2._0
                     break;
                 #endregion
                 #region "userNameResetBlock"
-                // The current name is saved first so that answering "/N" in UNR can restore it.
+                // The current name is saved first so that answering "/N" in UserNameReset can restore it.
                 case "userNameReset":
                     lastUsername = userName;
-                    UNR();
+                    UserNameReset();
                     break;
                 #endregion
                 #region "sysInfoBlock"
@@ -311,11 +311,11 @@ namespace DevConsole2._0
                     Console.WriteLine($"Hardware version: {Registry.CurrentUser.OpenSubKey("OBVIREX_SYSTEM_DATA\\OBVIREX_System_Version").GetValue("HardWareVersion").ToString()}\n");
                     Console.WriteLine($"WinOBVIREX by {Registry.CurrentUser.OpenSubKey("OBVIREX_SYSTEM_DATA\\OBVIREX_System_Version").GetValue("Copyright").ToString()}" +
                         $"\nPowered by Windows 10 Home, by (c) Microsoft Corporation. All rights reserved!\nAnd Windows 10 Lite, by Nik.");
-                    // ISSIC counts consecutive sysInfo calls. Most other commands reset it to 0,
+                    // sysInfoCallCount counts consecutive sysInfo calls. Most other commands reset it to 0,
                     // and winDeskStart, WinCMD, STASBootOptions, comDetect and userNameReset leave
                     // it unchanged. Starting from 0, the first two calls raise it to 1 and then 2,
                     // and the third call prints the credits and resets it.
-                    if (ISSIC > 1)
+                    if (sysInfoCallCount > 1)
                     {
                         Console.WriteLine("\n\n\n\n\n");
                         Console.WriteLine("Это все те, кто работает над проектом OBVIREX: \n");
@@ -324,11 +324,11 @@ namespace DevConsole2._0
                         {
                             Console.WriteLine(ObvirexCredits[i]);
                         }
-                        ISSIC = 0;
+                        sysInfoCallCount = 0;
                     }
                     else
                     {
-                        ISSIC++;
+                        sysInfoCallCount++;
                     }                    
                     break;
                 #endregion
@@ -391,7 +391,7 @@ namespace DevConsole2._0
                 #endregion
                 #region "redactFileBlock"
                 case "redactFile":
-                    ISSIC = 0;
+                    sysInfoCallCount = 0;
                     Console.WriteLine(" ");
                     Console.ForegroundColor = ConsoleColor.White;
                     Console.Write("Введите путь к файлу, содержимое которого нужно открыть для редактирования: ");
@@ -430,11 +430,11 @@ namespace DevConsole2._0
                     // none, prints nothing and returns to the prompt.
                     if (Registry.CurrentUser.OpenSubKey("OBVIREX_SYSTEM_DATA\\OBVIREX_Dyn_Data\\SPS_Data").GetValue("Reloading mode").ToString() == "DebuggerMode")
                     {
-                        Process SSR = new Process();
-                        SSR.StartInfo.Arguments = "/acd";
-                        SSR.StartInfo.FileName = OBVIREXSysDirectory + "\\STAS32\\LANLETIXSerialPortHost.exe";
-                        SSR.StartInfo.WorkingDirectory = OBVIREXSysDirectory + "\\STAS32";
-                        SSR.Start();
+                        Process serialPortHost = new Process();
+                        serialPortHost.StartInfo.Arguments = "/acd";
+                        serialPortHost.StartInfo.FileName = OBVIREXSysDirectory + "\\STAS32\\LANLETIXSerialPortHost.exe";
+                        serialPortHost.StartInfo.WorkingDirectory = OBVIREXSysDirectory + "\\STAS32";
+                        serialPortHost.Start();
                     }
                     else if (Registry.CurrentUser.OpenSubKey("OBVIREX_SYSTEM_DATA\\OBVIREX_Dyn_Data\\SPS_Data").GetValue("Reloading mode").ToString() == "None")
                     {
@@ -445,13 +445,13 @@ namespace DevConsole2._0
                 #endregion
                 #region "defualtBlock"
                 default:
-                    ISSIC = 0;
+                    sysInfoCallCount = 0;
                     // This flag limits the unknown-command message to one print, although the
                     // check runs once per entry in BadComands. An empty line prints nothing.
-                    bool IsHaveStInFR = false;
+                    bool IsUnknownCommandShown = false;
                     for (int i = 0; i < BadComands.Length; i++)
                     {
-                        if (SDC_result == BadComands[i])
+                        if (command == BadComands[i])
                         {
                             Console.Clear();
                             Console.BackgroundColor = ConsoleColor.Red;
@@ -462,9 +462,9 @@ namespace DevConsole2._0
                                 Console.WriteLine("ТЫ ИДИОТ! ХА-ХА-ХАХА-ХАХАХАХА!");
                             }
                         }
-                        else if (SDC_result != "" && !IsHaveStInFR)
+                        else if (command != "" && !IsUnknownCommandShown)
                         {
-                            IsHaveStInFR = true;
+                            IsUnknownCommandShown = true;
                             Console.WriteLine(" ");
                             Console.ForegroundColor = ConsoleColor.Red;
                             Console.WriteLine("Неизвесная команда! Попробуйте ещё раз.");
@@ -520,10 +520,10 @@ namespace DevConsole2._0
                 {
                     Console.ForegroundColor = ConsoleColor.DarkBlue;
                     // Every line of the file is read into memory before any of it is printed.
-                    string[] ODC1 = File.ReadAllLines(path, Encoding.Default);
-                    for (int i = 0; i < ODC1.Length; i++)
+                    string[] fileLines = File.ReadAllLines(path, Encoding.Default);
+                    for (int i = 0; i < fileLines.Length; i++)
                     {
-                        Console.WriteLine(ODC1[i]);
+                        Console.WriteLine(fileLines[i]);
                     }
 
                     Console.WriteLine(" ");
@@ -546,10 +546,10 @@ namespace DevConsole2._0
 
         /// <summary>
         /// Asks for a new user name and stores it under MainUserName. "/N" cancels and restores
-        /// lastUsername. An empty answer fails and asks again by calling UNR recursively until the
+        /// lastUsername. An empty answer fails and asks again by calling UserNameReset recursively until the
         /// answer is valid.
         /// </summary>
-        static void UNR()
+        static void UserNameReset()
         {
             Console.WriteLine(" ");
             Console.ForegroundColor = ConsoleColor.White;
@@ -600,7 +600,7 @@ namespace DevConsole2._0
                     Console.ForegroundColor = ConsoleColor.White;
                     Console.WriteLine("Если вы не хотите его изменять, введите '/N'.");
                 }
-                UNR();
+                UserNameReset();
             }
         }
 
