@@ -274,10 +274,9 @@ namespace DevConsole2._0
                         // "5" prints it once, "a b" prints it twice, and an empty or all-space
                         // answer prints nothing and returns to the prompt.
                         bool IsFirst = true;
-                        string S1 = SPSResult;
-                        for (int i = 0; i < S1.Length; i++)
+                        for (int i = 0; i < SPSResult.Length; i++)
                         {
-                            if (S1[i] != 32)
+                            if (SPSResult[i] != 32)
                             {
                                 if (IsFirst)
                                 {
@@ -592,10 +591,10 @@ namespace DevConsole2._0
                 Console.WriteLine(" ");
                 Console.ForegroundColor = ConsoleColor.Red;
                 Console.WriteLine("FAIL!\n");
-                Console.WriteLine($"{e.Message.ToString()}");
+                Console.WriteLine($"{e.Message}");
                 // The catch tells the empty-name case apart from other failures by its message
                 // text, so this string must match the one thrown above.
-                if (e.Message.ToString() == "Ваш userName должен содержать хотя бы один символ!")
+                if (e.Message == "Ваш userName должен содержать хотя бы один символ!")
                 {
                     Console.ForegroundColor = ConsoleColor.White;
                     Console.WriteLine("Если вы не хотите его изменять, введите '/N'.");
